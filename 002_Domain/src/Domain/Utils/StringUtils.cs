@@ -1,0 +1,30 @@
+using System;
+using System.Collections.ObjectModel;
+using Resources = ZallaTo.OfsOutlookAddin.Domain.Properties.Resources;
+
+namespace ZallaTo.OfsOutlookAddin.Domain.Utils
+{
+    public static class  StringUtils
+    {
+        private static readonly ReadOnlyCollection<string> s_byte_unix_prefix = new ReadOnlyCollection<string>(new string[] {"KB", "MB", "GB", "TB"});
+        public static string ToHumanReadableByteSize(long size) {
+            long unit = 1024;
+            foreach (var prefix in s_byte_unix_prefix){
+                if (size < unit * 1000) {
+                    var rem = size % unit;
+                    var human_readable_size = (decimal)((size - rem) / unit) + decimal.Divide(rem, unit);  
+                    return String.Format("{0:0.00} {1}", human_readable_size, prefix);
+                }
+                unit *= 1024;
+            }
+            return String.Format("{0} Byte", size);
+        }
+
+        public static bool IsChanged(string a, string b)
+        {
+            var _a = a ?? "";
+            var _b = b ?? "";
+            return _a != _b;
+        }
+    }
+}
