@@ -55,7 +55,7 @@ namespace ZallaTo.OfsOutlookAddin.Domain.Utils
             }
             if (fileCount + curentSelectedFilesCount > maxFilesCount)
             {
-                errorText = Properties.Resources.FileValidationService_Validate_MaxFilesCountExceeded;
+                errorText = string.Format(Properties.Resources.FileValidationService_Validate_MaxFilesCountExceeded, maxFilesCount);
                 return false;
             }
             return true;

@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+
+namespace ZallaTo.OfsOutlookAddin.Domain.Services
+{
+    public interface IURLOpner
+    {
+        bool Open(string url);
+        Task<bool> OpenAsync(string url);
+    }
+}
