@@ -5,7 +5,6 @@ using ZallaTo.OfsOutlookAddin.Application.Services;
 using ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels;
 using ZallaTo.OfsOutlookAddin.Application.WPF.Views;
 using ZallaTo.OfsOutlookAddin.Domain.Services;
-using ZallaTo.OfsOutlookAddin.Domain.Services.AddressBookEntriesProviders;
 using ZallaTo.OfsOutlookAddin.Infrastructure.Repositories;
 
 namespace ZallaTo.OfsOutlookAddin.Application
@@ -25,7 +24,6 @@ namespace ZallaTo.OfsOutlookAddin.Application
             serviceCollection.AddSingleton<IAPIService              , APIService>();
             serviceCollection.AddSingleton<IURLOpner                , URLOpner>();
             serviceCollection.AddSingleton<ZallaTo.OfsOutlookAddin.Application.Services.IOutlookService, ZallaTo.OfsOutlookAddin.Application.Services.OutlookService>();
-            serviceCollection.AddSingleton<IAddressBookEntriesService, AddressBookEntriesService>();
             serviceCollection.AddSingleton<IDialogOpener            , DialogOpener>();
 
             serviceCollection.AddTransient<SubWindowViewModel    >();

@@ -74,7 +74,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.WinForms
 
             subWindowView.DataContext = subWindowViewModel;
 
-            subWindowViewModel.SetContent(userConfig.TermsChecked ? TabKind.Send : TabKind.Terms);
+            subWindowViewModel.SetContent(userConfig.TermsChecked ? TabKind.SendView : TabKind.TermsView);
             ElementHost.EnableModelessKeyboardInterop(subWindowView);
             subWindowView.Show();
         }

@@ -1,5 +1,4 @@
 using ZallaTo.OfsOutlookAddin.Application.Services.OutlookItems;
-using ZallaTo.OfsOutlookAddin.Infrastructure.Services;
 using Microsoft.Office.Interop.Outlook;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -8,6 +7,8 @@ namespace ZallaTo.OfsOutlookAddin.Application.Services
 {
     public partial class OutlookService : IOutlookService
     {
+        private readonly ThisAddIn _thisAddIn;
+
         public OutlookService(ThisAddIn thisAddIn)
         {
             _thisAddIn = thisAddIn;

@@ -20,7 +20,7 @@ namespace ZallaTo.OfsOutlookAddin.Domain.Utils
             return String.Format("{0} Byte", size);
         }
 
-        public static bool IsChanged(string a, string b)
+        public static bool IsChanged(this string a, string b)
         {
             var _a = a ?? "";
             var _b = b ?? "";

@@ -17,7 +17,6 @@ using ZallaTo.OfsOutlookAddin.Application.Services;
 using ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels.DataGrids;
 using ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels.Dialogs;
 using ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels.ModalWindows;
-using ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels.Validators;
 using ZallaTo.OfsOutlookAddin.Application.WPF.Views.Dialogs;
 using ZallaTo.OfsOutlookAddin.Application.WPF.Views.ModalWindows;
 using ZallaTo.OfsOutlookAddin.Domain.Models.APIRequests;
