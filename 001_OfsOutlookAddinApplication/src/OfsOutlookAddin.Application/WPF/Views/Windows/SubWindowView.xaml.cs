@@ -15,6 +15,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.Views
             Icon = Imaging.CreateBitmapSourceFromHIcon(ZallaTo.OfsOutlookAddin.Application.Properties.Resources.favicon.Handle, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
 
             Top = 30;
+            Loaded += (s, e) => (DataContext as ViewModels.ViewModelBase)?.OnLoadedCommand?.Execute(null);
         }
     }
 }

@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+using ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels;
+
+namespace ZallaTo.OfsOutlookAddin.Application.WPF.Views
+{
+    public partial class ConfigurationView : UserControl
+    {
+        public ConfigurationView()
+        {
+            InitializeComponent();
+            Loaded += (s, e) => (DataContext as ViewModelBase)?.OnLoadedCommand?.Execute(null);
+        }
+    }
+}
