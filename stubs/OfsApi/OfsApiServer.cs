@@ -15,7 +15,6 @@ using System.Text;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using System.Web;
 using JWT.Algorithms;
 using JWT.Builder;
 
@@ -220,7 +219,7 @@ namespace OfsApiStub
             var boundary = Regex.Match(contentType, "boundary=\"?([^\";]+)\"?");
             if (!contentType.StartsWith("multipart/form-data") || !boundary.Success)
             {
-                return HttpUtility.ParseQueryString(Encoding.UTF8.GetString(body));
+                return ParseUrlEncoded(Encoding.UTF8.GetString(body));
             }
 
             var form = new NameValueCollection();
@@ -243,6 +242,20 @@ namespace OfsApiStub
             }
             return form;
         }
+
+        // System.Web's HttpUtility is not used: under Mono, loading System.Web takes over the configuration system.
+        private static NameValueCollection ParseUrlEncoded(string text)
+        {
+            var form = new NameValueCollection();
+            foreach (var pair in text.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var parts = pair.Split(new[] { '=' }, 2);
+                form[Decode(parts[0])] = parts.Length > 1 ? Decode(parts[1]) : "";
+            }
+            return form;
+        }
+
+        private static string Decode(string text) => Uri.UnescapeDataString(text.Replace('+', ' '));
 
         public void Dispose()
         {
