@@ -16,6 +16,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.Views.ModalWindows
         {
             InitializeComponent();
             Icon = Imaging.CreateBitmapSourceFromHIcon(ZallaTo.OfsOutlookAddin.Application.Properties.Resources.favicon.Handle, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            Loaded += (s, e) => (DataContext as ViewModels.ViewModelBase)?.OnLoadedCommand?.Execute(null);
         }
 
         // DataGridにマウスカーソルがあるとき、DataGridのスクロールではなく、ScrollViewerのスクロールとする
