@@ -35,9 +35,7 @@ namespace OutlookHost
             {
                 var ribbon = addIn.RequestRibbonExtensibility();
                 Console.WriteLine(ribbon.GetCustomUI("Microsoft.Outlook.Explorer"));
-                // Office calls the ribbon's callbacks by the names in its XML.
-                ribbon.GetType().GetMethod("OpenSubWindow").Invoke(ribbon, new object[] { new RibbonControl() });
-                RunDispatcher();
+                PressButtonAndRun(ribbon);
             }
             catch (Exception e)
             {
@@ -51,7 +49,14 @@ namespace OutlookHost
             return 0;
         }
 
-        private static void RunDispatcher() => new System.Windows.Application().Run();
+        // The WPF application exists first, so that it ends when the add-in's window is closed.
+        private static void PressButtonAndRun(object ribbon)
+        {
+            var application = new System.Windows.Application();
+            // Office calls the ribbon's callbacks by the names in its XML.
+            ribbon.GetType().GetMethod("OpenSubWindow").Invoke(ribbon, new object[] { new RibbonControl() });
+            application.Run();
+        }
 
         private static Application CreateOutlook()
         {
