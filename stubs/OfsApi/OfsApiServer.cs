@@ -23,6 +23,7 @@ namespace OfsApiStub
     public class OfsApiServer : IDisposable
     {
         private static readonly string[] s_emailLangs = { "JA", "EN", "ZH" };
+        private static readonly Encoding s_latin1 = Encoding.GetEncoding("ISO-8859-1"); // 1 バイト 1 文字
         private readonly HttpListener _listener = new HttpListener();
         private readonly string _secret;
         private readonly string _beginPath, _uploadPath, _completePath, _statusPath;
@@ -223,7 +224,7 @@ namespace OfsApiStub
             }
 
             var form = new NameValueCollection();
-            var text = Encoding.GetEncoding("ISO-8859-1").GetString(body); // 1 バイト 1 文字で境界を探す
+            var text = s_latin1.GetString(body); // 1 バイト 1 文字で境界を探す
             foreach (var part in text.Split(new[] { "--" + boundary.Groups[1].Value }, StringSplitOptions.None).Skip(1))
             {
                 var headerEnd = part.IndexOf("\r\n\r\n", StringComparison.Ordinal);
@@ -233,11 +234,11 @@ namespace OfsApiStub
                 var name = Regex.Match(headers, "name=\"?([^\";\r\n]+)\"?").Groups[1].Value;
                 if (Regex.IsMatch(headers, "filename", RegexOptions.IgnoreCase))
                 {
-                    chunk = Encoding.GetEncoding("ISO-8859-1").GetBytes(content);
+                    chunk = s_latin1.GetBytes(content);
                 }
                 else
                 {
-                    form[name] = Encoding.UTF8.GetString(Encoding.GetEncoding("ISO-8859-1").GetBytes(content));
+                    form[name] = Encoding.UTF8.GetString(s_latin1.GetBytes(content));
                 }
             }
             return form;
