@@ -22,9 +22,13 @@ namespace ZallaTo.OfsOutlookAddin.Tests
             {
                 xml = XDocument.Load(stream);
             }
-            var button = xml.Descendants().Single(e => e.Name.LocalName == "button");
-            Assert.Equal("OpenSubWindow", (string)button.Attribute("onAction"));
-            Assert.Equal(("Ribbon_Load", "Ribbon_GetImage"), ((string)xml.Root.Attribute("onLoad"), (string)button.Attribute("getImage")));
+            Assert.Equal("Ribbon_Load", (string)xml.Root.Attribute("onLoad"));
+            var buttons = xml.Descendants().Where(e => e.Name.LocalName == "button").ToList();
+            Assert.All(buttons, button =>
+                Assert.Equal(("OpenSubWindow", "Ribbon_GetImage"), ((string)button.Attribute("onAction"), (string)button.Attribute("getImage"))));
+            // A button on the main window's Home tab and one on the new-mail window, whose open mail fills the Send tab.
+            Assert.Equal(new[] { "TabMail", "TabNewMailMessage" },
+                buttons.Select(button => (string)button.Ancestors().First(e => e.Name.LocalName == "tab").Attribute("idMso")));
 
             // What Ribbon_GetImage returns.
             using (var icon = Resources.favicon.ToBitmap())
