@@ -214,7 +214,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
             eventArgs.Cancel();
             eventArgs.Session.UpdateContent(new SpinnerView());
 
-            Observable.ToAsync<Task>(async () =>
+            Observable.FromAsync(async () =>
             {
                 var uc = _userConfigurationRepository.Get();
                 uc.APIAccessToken = AccessToken.Value;
@@ -226,7 +226,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
                 await _userConfigurationRepository.SaveAsync(uc);
                 _userConfigurationOnLoaded = uc;
                 SnackbarActive.Value = false;
-            })()
+            })
               .ObserveOn(SynchronizationContext.Current)
               .Subscribe(
                 value => {
