@@ -66,7 +66,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.Services
             int remaining = 10;
             foreach(var t in explorer.Selection)
             {
-                if (remaining-- < 0)
+                if (--remaining < 0)
                 {
                     break;
                 }
