@@ -22,7 +22,7 @@ namespace ZallaTo.OfsOutlookAddin.Application
             serviceCollection.AddSingleton<IUserConfigurationRepository       , PerUserRoamingAndLocalUserConfigurationRepository>();
 
             serviceCollection.AddSingleton<IAPIService              , APIService>();
-            serviceCollection.AddSingleton<IURLOpner                , URLOpner>();
+            serviceCollection.AddSingleton<IURLOpener               , URLOpener>();
             serviceCollection.AddSingleton<ZallaTo.OfsOutlookAddin.Application.Services.IOutlookService, ZallaTo.OfsOutlookAddin.Application.Services.OutlookService>();
             serviceCollection.AddSingleton<IDialogOpener            , DialogOpener>();
 

@@ -81,7 +81,7 @@ namespace ZallaTo.OfsOutlookAddin.Tests
         {
             var rows = new[] { new AddressViewModel("", "", ""), new AddressViewModel("a@example.com", "A", "EN"), new AddressViewModel("", "", ""), new AddressViewModel("", "", "") };
 
-            var result = AddressViewModel.CreateNewTrailingEmpltyElementRemoved(rows).ToList();
+            var result = AddressViewModel.CreateNewTrailingEmptyElementRemoved(rows).ToList();
 
             Assert.Equal(new[] { ("", "", "JA"), ("a@example.com", "A", "EN") }, result.Select(r => (r.EMailAddress.Value, r.ReceiverName.Value, r.EMailLang.Value)));
             Assert.DoesNotContain(result, r => rows.Contains(r));

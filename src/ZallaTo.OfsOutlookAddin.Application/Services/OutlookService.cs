@@ -225,17 +225,17 @@ namespace ZallaTo.OfsOutlookAddin.Application.Services
             return Task.Run(() =>
             {
                 var contactsFolder = _thisAddIn.Application.ActiveExplorer().Session.GetDefaultFolder(OlDefaultFolders.olFolderContacts) as MAPIFolder;
-                List<ContactItem> addTargetList = new List<ContactItem>();
+                List<ContactItem> deleteTargetList = new List<ContactItem>();
 
                 foreach (var t in contactsFolder.Items)
                 {
                     if (t is ContactItem i && i.CompanyName == "Test")
                     {
-                        addTargetList.Add(i);
+                        deleteTargetList.Add(i);
                     }
                 }
 
-                foreach (var t in addTargetList)
+                foreach (var t in deleteTargetList)
                 {
                     t.Delete();
                 }

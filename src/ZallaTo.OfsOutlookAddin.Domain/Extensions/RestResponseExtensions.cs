@@ -33,7 +33,7 @@ namespace ZallaTo.OfsOutlookAddin.Domain.Extensions
             {
                 return errorBody.Errors
                     .Select(e => ErrorInfo.CreateFromResources(ErrorPrefix, "ValidationError",
-                        e.Field, RefrectionUtils.GetPropertyValue<object>(request, e.Field), e.Code))
+                        e.Field, ReflectionUtils.GetPropertyValue<object>(request, e.Field), e.Code))
                     .ToList();
             }
             if (!response.IsSuccessStatusCode)

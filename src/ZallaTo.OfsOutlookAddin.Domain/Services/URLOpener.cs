@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace ZallaTo.OfsOutlookAddin.Domain.Services
 {
-    public class URLOpner : IURLOpner
+    public class URLOpener : IURLOpener
     {
         public bool Open(string url)
         {

@@ -29,7 +29,7 @@ namespace ZallaTo.OfsOutlookAddin.Domain.Utils
         public static bool Validate(
             this IEnumerable<FileInfo> fileInfos,
             int maxFilesCount,
-            int curentSelectedFilesCount,
+            int currentSelectedFilesCount,
             out string errorText
         )
         {
@@ -53,7 +53,7 @@ namespace ZallaTo.OfsOutlookAddin.Domain.Utils
                 errorText = Properties.Resources.FileValidationService_Validate_ZeroSizeFileExists;
                 return false;
             }
-            if (fileCount + curentSelectedFilesCount > maxFilesCount)
+            if (fileCount + currentSelectedFilesCount > maxFilesCount)
             {
                 errorText = string.Format(Properties.Resources.FileValidationService_Validate_MaxFilesCountExceeded, maxFilesCount);
                 return false;

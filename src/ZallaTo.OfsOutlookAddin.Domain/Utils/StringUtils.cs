@@ -6,10 +6,10 @@ namespace ZallaTo.OfsOutlookAddin.Domain.Utils
 {
     public static class  StringUtils
     {
-        private static readonly ReadOnlyCollection<string> s_byte_unix_prefix = new ReadOnlyCollection<string>(new string[] {"KB", "MB", "GB", "TB"});
+        private static readonly ReadOnlyCollection<string> s_byte_unit_prefix = new ReadOnlyCollection<string>(new string[] {"KB", "MB", "GB", "TB"});
         public static string ToHumanReadableByteSize(long size) {
             long unit = 1024;
-            foreach (var prefix in s_byte_unix_prefix){
+            foreach (var prefix in s_byte_unit_prefix){
                 if (size < unit * 1000) {
                     var rem = size % unit;
                     var human_readable_size = (decimal)((size - rem) / unit) + decimal.Divide(rem, unit);  

@@ -43,7 +43,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
         ///<summary>
         ///ダイアログ管理サービスのインターフェイスです。
         ///</summary>
-        private readonly IDialogOpener _dialogOpner;
+        private readonly IDialogOpener _dialogOpener;
 
         /// <summary>
         /// 「アドイン設定」でロードされたユーザー設定を保持するフィールドです。
@@ -113,17 +113,17 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
         /// <param name="applicationConfigurationRepository">アプリケーション設定の <see cref="IApplicationConfigurationRepository"/> のインスタンスです。</param>
         /// <param name="userConfigurationRepository">ユーザー設定の <see cref="IUserConfigurationRepository"/> のインスタンスです。</param>
         /// <param name="apiService">API通信の <see cref="IAPIService"/> のインスタンスです。</param>
-        /// <param name="dialogOpner">ダイアログ管理サービスの <see cref="IDialogOpener"/> のインスタンスです。</param>
+        /// <param name="dialogOpener">ダイアログ管理サービスの <see cref="IDialogOpener"/> のインスタンスです。</param>
         public ConfigurationViewModel(
             IApplicationConfigurationRepository applicationConfigurationRepository,
             IUserConfigurationRepository userConfigurationRepository,
             IAPIService apiService,
-            IDialogOpener dialogOpner)
+            IDialogOpener dialogOpener)
         {
             _applicationConfigurationRepository = applicationConfigurationRepository;
             _userConfigurationRepository = userConfigurationRepository;
             _apiService = apiService;
-            _dialogOpner = dialogOpner;
+            _dialogOpener = dialogOpener;
 
             SnackbarActive =
                 IsLoaded.CombineLatest(
@@ -196,7 +196,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
             {
                 DataContext = new ConfirmViewModel (Resources.ConfigurationView_ConfirmText_Save)
             };
-            await _dialogOpner.Show(dialogView, "RootDialog", null, SaveConfirmClosingEventHandler);
+            await _dialogOpener.Show(dialogView, "RootDialog", null, SaveConfirmClosingEventHandler);
         }
 
         /// <summary>
@@ -230,18 +230,18 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
               .ObserveOn(SynchronizationContext.Current)
               .Subscribe(
                 value => {
-                    var dialogView2 = new CompleteView
+                    var completeView = new CompleteView
                     {
                         DataContext = new CompleteViewModel(() => eventArgs.Session.Close(false))
                     };
-                    eventArgs.Session.UpdateContent(dialogView2);
+                    eventArgs.Session.UpdateContent(completeView);
                 },
                 error => {
-                    var dialogView2 = new ErrorView
+                    var errorView = new ErrorView
                     {
                         DataContext = new ErrorViewModel(Resources.Common_UnhandledErrorOccurred + error.Message, () => eventArgs.Session.Close(false))
                     };
-                    eventArgs.Session.UpdateContent(dialogView2);
+                    eventArgs.Session.UpdateContent(errorView);
                 }
             );
         }
@@ -256,7 +256,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
             {
                 DataContext = new ConfirmViewModel(Resources.ConfigurationView_ConfirmText_ConnectTest)
             };
-            await _dialogOpner.Show(dialogView, "RootDialog", null, ConnectTestConfirmClosingEventHandler);
+            await _dialogOpener.Show(dialogView, "RootDialog", null, ConnectTestConfirmClosingEventHandler);
         }
 
         /// <summary>
@@ -313,11 +313,11 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
                         else
                         {
                             // 接続テストしかSUCCESS
-                            var dialogView2 = new CompleteView
+                            var completeView = new CompleteView
                             {
                                 DataContext = new CompleteViewModel(Resources.ConfigurationView_CompleteTitle_ConnectSuccess, Resources.ConfigurationView_CompleteText_ConnectSuccess, () => eventArgs.Session.Close(false))
                             };
-                            eventArgs.Session.UpdateContent(dialogView2);
+                            eventArgs.Session.UpdateContent(completeView);
                         }
                     },
                     (error) =>

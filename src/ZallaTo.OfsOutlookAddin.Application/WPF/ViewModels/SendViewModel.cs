@@ -47,7 +47,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
         /// <summary>
         /// ダイアログ表示用のサービスを取得・設定します。
         /// </summary>
-        private readonly IDialogOpener _dialogOpner;
+        private readonly IDialogOpener _dialogOpener;
         /// <summary>
         /// Outlook 用のサービスを取得・設定します。
         /// </summary>
@@ -171,16 +171,16 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
         /// <param name="applicationConfigurationRepository">アプリケーション設定のリポジトリ インスタンス</param>
         /// <param name="userConfigurationRepository">ユーザー設定のリポジトリ インスタンス</param>
         /// <param name="apiService">OFS API のサービス インスタンス</param>
-        /// <param name="dialogOpner">ダイアログへのアクセス方法を提供するサービス</param>
+        /// <param name="dialogOpener">ダイアログへのアクセス方法を提供するサービス</param>
         /// <param name="outlookService">Outlook へのアクセス方法を提供するサービス</param>
         public SendViewModel(IApplicationConfigurationRepository applicationConfigurationRepository,
-            IUserConfigurationRepository userConfigurationRepository, IAPIService apiService, IDialogOpener dialogOpner,
+            IUserConfigurationRepository userConfigurationRepository, IAPIService apiService, IDialogOpener dialogOpener,
             IOutlookService outlookService)
         {
             _applicationConfigurationRepository = applicationConfigurationRepository;
             _userConfigurationRepository = userConfigurationRepository;
             _apiService = apiService;
-            _dialogOpner = dialogOpner;
+            _dialogOpener = dialogOpener;
             _outlookService = outlookService;
 
             SnackbarActive = new ReactiveProperty<bool>() { Value = false };
@@ -275,7 +275,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
                     view.Close();
                 }
             );
-            foreach (var address in AddressViewModel.CreateNewTrailingEmpltyElementRemoved(AddressList))
+            foreach (var address in AddressViewModel.CreateNewTrailingEmptyElementRemoved(AddressList))
             {
                 viewModel.AddressList.Add(address);
             }
@@ -387,7 +387,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
             {
                 DataContext = new ConfirmViewModel(Resources.SendView_ConfirmReset)
             };
-            await _dialogOpner.Show(resetView, "RootDialog", null, ResetClosingEventHandler);
+            await _dialogOpener.Show(resetView, "RootDialog", null, ResetClosingEventHandler);
         }
 
         /// <summary>
@@ -429,10 +429,10 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
                     DataContext = new ErrorViewModel(message,
                         () =>
                         {
-                            _dialogOpner.Close("RootDialog");
+                            _dialogOpener.Close("RootDialog");
                         })
                 };
-                await _dialogOpner.Show(errorView, "RootDialog", null, null);
+                await _dialogOpener.Show(errorView, "RootDialog", null, null);
                 return;
             }
 
@@ -442,7 +442,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
                 new SendConfirmViewModel(_applicationConfigurationRepository, async () =>
                 {
                     view.Close();
-                    await _dialogOpner.Show(new SpinnerView(), "RootDialog", SendOpenedEventHandler, null);
+                    await _dialogOpener.Show(new SpinnerView(), "RootDialog", SendOpenedEventHandler, null);
                 },
                 () =>
                 {

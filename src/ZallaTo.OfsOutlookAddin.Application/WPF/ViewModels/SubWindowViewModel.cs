@@ -18,7 +18,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
         /// <summary>
         /// URLオープナー
         /// </summary>
-        private readonly Domain.Services.IURLOpner _urlOpner;
+        private readonly Domain.Services.IURLOpener _urlOpener;
 
         /// <summary>
         /// 送信ビュー
@@ -85,17 +85,17 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
         /// </summary>
         /// <param name="applicationConfigurationRepository"></param>
         /// <param name="userConfigurationRepository"></param>
-        /// <param name="urlOpner"></param>
+        /// <param name="urlOpener"></param>
         public SubWindowViewModel
             (
                 IApplicationConfigurationRepository applicationConfigurationRepository,
                 IUserConfigurationRepository userConfigurationRepository,
-                Domain.Services.IURLOpner urlOpner
+                Domain.Services.IURLOpener urlOpener
             )
         {
             _applicationConfigurationRepository = applicationConfigurationRepository;
             _userConfigurationRepository = userConfigurationRepository;
-            _urlOpner = urlOpner;
+            _urlOpener = urlOpener;
 
             SelectedTabList.Value = new bool[5];
 
@@ -129,7 +129,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
                     Content.Value = SendViewModelLazy.Value;
                     break;
                 case TabKind.ManualView:
-                    _urlOpner.Open(ServiceManualURL.Value);
+                    _urlOpener.Open(ServiceManualURL.Value);
                     break;
                 case TabKind.ConfigurationView:
                     SubTitle.Value = Properties.Resources.ConfigurationView_Title;

@@ -21,7 +21,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
         /// <summary>
         /// URLオープナー
         /// </summary>
-        private readonly IURLOpner _urlOpner;
+        private readonly IURLOpener _urlOpener;
         /// <summary>
         /// スナックバー表示フラグ
         /// </summary>
@@ -66,17 +66,17 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
         /// </summary>
         /// <param name="applicationConfigurationRepository"></param>
         /// <param name="userConfigurationRepository"></param>
-        /// <param name="urlOpner"></param>
+        /// <param name="urlOpener"></param>
         public TermsViewModel
             (
                 IApplicationConfigurationRepository applicationConfigurationRepository,
                 IUserConfigurationRepository userConfigurationRepository,
-                IURLOpner urlOpner
+                IURLOpener urlOpener
             )
         {
             _applicationConfigurationRepository = applicationConfigurationRepository;
             _userConfigurationRepository = userConfigurationRepository;
-            _urlOpner = urlOpner;
+            _urlOpener = urlOpener;
 
             SnackbarActive = new[] { IsLoaded, IsCheckedAgreeTerms.Inverse() }.CombineLatestValuesAreAllTrue().ToReactiveProperty();
 
@@ -138,7 +138,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
             // アプリケーション設定の取得
             var ac = await _applicationConfigurationRepository.GetAsync();
             var url = ac.PrivacyPolicyURLDefault;
-            _urlOpner.Open(url);
+            _urlOpener.Open(url);
         }
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
             // アプリケーション設定の取得
             var ac = await _applicationConfigurationRepository.GetAsync();
             var url = ac.ServiceTermsURLDefault;
-            _urlOpner.Open(url);
+            _urlOpener.Open(url);
         }
 
         /// <summary>

@@ -36,19 +36,19 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels.DataGrids
         // XXX: 新しいコレクションを返却するのもどうかと思うが、DataGrid 側の挙動に合わせた (CollectionView に入れてもだめ。入れたオブジェクトに対して、DataGrid の表示側が ObservableCOllection の要素として必ず引っかかると思われる。
         // また、DataGrid に同じ要素があるのも変。
         // ObservableCollection は無効。非同期で UI のコレクション操作に skip が発生するので、上手く操作が出来ない。
-        public static IEnumerable<AddressViewModel> CreateNewTrailingEmpltyElementRemoved(IEnumerable<AddressViewModel> enumerable)
+        public static IEnumerable<AddressViewModel> CreateNewTrailingEmptyElementRemoved(IEnumerable<AddressViewModel> enumerable)
         {
             var target = new List<AddressViewModel>();
             {
-                bool emptyEmpty = false;
+                bool nonEmptyFound = false;
                 foreach (var item in enumerable.Reverse())
                 {
                     if (item.EMailAddress.Value?.Length != 0
                         || item.ReceiverName.Value?.Length != 0)
                     {
-                        emptyEmpty = true;
+                        nonEmptyFound = true;
                     }
-                    if (emptyEmpty)
+                    if (nonEmptyFound)
                     {
                         target.Add(new AddressViewModel(item.EMailAddress.Value, item.ReceiverName.Value, item.EMailLang.Value));
                     }

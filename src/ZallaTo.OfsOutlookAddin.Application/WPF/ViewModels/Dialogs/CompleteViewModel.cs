@@ -56,12 +56,12 @@ internal class CompleteViewModel : ViewModelBase
     /// <summary>
     /// ダウンロードパスワードの通知先毎のメッセージを返す
     /// </summary>
-    /// <param name="downloadPasswordNotificationiTo">パスワードの通知先</param>
+    /// <param name="downloadPasswordNotificationTo">パスワードの通知先</param>
     /// <returns>メッセージと画像</returns>
     public static (string, string, System.Windows.Media.Imaging.BitmapSource)
-        GetAppropriateMessages(string downloadPasswordNotificationiTo)
+        GetAppropriateMessages(string downloadPasswordNotificationTo)
     {
-        switch (downloadPasswordNotificationiTo)
+        switch (downloadPasswordNotificationTo)
         {
             case "Sender":
                 return

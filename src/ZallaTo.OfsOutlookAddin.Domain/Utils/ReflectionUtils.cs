@@ -5,40 +5,40 @@ using ZallaTo.OfsOutlookAddin.Domain.Extensions;
 
 namespace ZallaTo.OfsOutlookAddin.Domain.Utils
 {
-    public static class RefrectionUtils
+    public static class ReflectionUtils
     {
         private static readonly string s_namePattern = @"[\w]+";
         private static readonly string s_indPattern = @"\[[\d]+\]";
         private static readonly string s_pattern = @"^(" + s_namePattern + @")((" + s_indPattern + @")|((" + s_indPattern + @").(" + s_namePattern + @")))?$";
 
-        public static ValueType GetPropertyValue<ValueType>(object t, string path)
+        public static TValue GetPropertyValue<TValue>(object t, string path)
         {
             (string varName, int ind, string propName) = SplitPath(path);
 
             try
             {
-                var obj = GetNoneNestedPropertyValue(t, varName, ind);
+                var obj = GetNonNestedPropertyValue(t, varName, ind);
                 if (obj == null)
                 {
-                    return default(ValueType);
+                    return default(TValue);
                 }
                 if (!string.IsNullOrEmpty(propName))
                 {
-                    var nestedObj = GetNoneNestedPropertyValue(obj, propName, -1);
+                    var nestedObj = GetNonNestedPropertyValue(obj, propName, -1);
                     if (nestedObj == null)
                     {
-                        return default(ValueType);
+                        return default(TValue);
                     }
-                    return (ValueType)nestedObj;
+                    return (TValue)nestedObj;
                 }
                 else
                 {
-                    return (ValueType)obj;
+                    return (TValue)obj;
                 }
             }
             catch (Exception)
             {
-                return default(ValueType);
+                return default(TValue);
             }
         }
 
@@ -68,13 +68,13 @@ namespace ZallaTo.OfsOutlookAddin.Domain.Utils
             }
         }
 
-        private static object GetNoneNestedPropertyValue(object t, string path, int index)
+        private static object GetNonNestedPropertyValue(object t, string path, int index)
         {
             PropertyInfo[] properties = t.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public);
 
             foreach (var prop in properties)
             {
-                if((prop.Name == path) || (prop.Name == path?.CaptalizeFirstLetter()))
+                if((prop.Name == path) || (prop.Name == path?.CapitalizeFirstLetter()))
                 {
                     var val = prop.GetValue(t);
                     if(index>=0)

@@ -2,7 +2,7 @@ using System.Threading.Tasks;
 
 namespace ZallaTo.OfsOutlookAddin.Domain.Services
 {
-    public interface IURLOpner
+    public interface IURLOpener
     {
         bool Open(string url);
         Task<bool> OpenAsync(string url);
