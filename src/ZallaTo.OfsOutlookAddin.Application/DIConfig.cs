@@ -23,7 +23,7 @@ namespace ZallaTo.OfsOutlookAddin.Application
 
             serviceCollection.AddSingleton<IAPIService              , APIService>();
             serviceCollection.AddSingleton<IURLOpener               , URLOpener>();
-            serviceCollection.AddSingleton<ZallaTo.OfsOutlookAddin.Application.Services.IOutlookService, ZallaTo.OfsOutlookAddin.Application.Services.OutlookService>();
+            serviceCollection.AddSingleton<IOutlookService          , OutlookService>();
             serviceCollection.AddSingleton<IDialogOpener            , DialogOpener>();
 
             serviceCollection.AddTransient<SubWindowViewModel    >();

@@ -209,7 +209,7 @@ namespace ZallaTo.OfsOutlookAddin.Domain.Services
             {
                 var statusRequest = new RestRequest(
                     "https://" + contractId + "." + request.Domain + request.StatusAPIPath, RestMethod.Get);
-                statusRequest.AddHeader("Content-Type", "application/x-www-form-urlencoded");
+                statusRequest.AddHeader("Content-Type", ContentType.FormUrlEncoded);
                 statusRequest.AddHeader("Authorization", "Bearer " + request.AccessToken);
                 statusRequest.AddParameter("sendFileRequestId", request.SendFileRequestId);
                 RestResponse statusResponse = await restClient.ExecutePostAsync(statusRequest);
@@ -223,8 +223,7 @@ namespace ZallaTo.OfsOutlookAddin.Domain.Services
         }
         public virtual RestClientOptions CreateRestClientOptions()
         {
-            var retOptions = new RestClientOptions();
-            return retOptions;
+            return new RestClientOptions();
         }
         public virtual TimeIntervalPublisher CreateProgressBarTimeIntervalPublisher()
         {

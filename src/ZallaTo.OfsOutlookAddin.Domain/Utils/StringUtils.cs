@@ -12,7 +12,7 @@ namespace ZallaTo.OfsOutlookAddin.Domain.Utils
             foreach (var prefix in s_byte_unit_prefix){
                 if (size < unit * 1000) {
                     var rem = size % unit;
-                    var human_readable_size = (decimal)((size - rem) / unit) + decimal.Divide(rem, unit);  
+                    var human_readable_size = (size - rem) / unit + decimal.Divide(rem, unit);  
                     return String.Format("{0:0.00} {1}", human_readable_size, prefix);
                 }
                 unit *= 1024;
@@ -22,9 +22,7 @@ namespace ZallaTo.OfsOutlookAddin.Domain.Utils
 
         public static bool IsChanged(this string a, string b)
         {
-            var _a = a ?? "";
-            var _b = b ?? "";
-            return _a != _b;
+            return (a ?? "") != (b ?? "");
         }
     }
 }

@@ -14,7 +14,7 @@ namespace ZallaTo.OfsOutlookAddin.Infrastructure.Repositories
     {
         public ApplicationConfiguration Get()
         {
-            var ac = new ApplicationConfiguration
+            return new ApplicationConfiguration
             {
                 Env = ConfigurationManager.AppSettings["Env"],
                 EnvDisp = ConfigurationManager.AppSettings["EnvDisp"],
@@ -35,7 +35,6 @@ namespace ZallaTo.OfsOutlookAddin.Infrastructure.Repositories
                 APICompletePath = ConfigurationManager.AppSettings["APICompletePath"],
                 APIStatusPath = ConfigurationManager.AppSettings["APIStatusPath"],
             };
-            return ac;
         }
         public Task<ApplicationConfiguration> GetAsync()
         {

@@ -26,7 +26,7 @@ namespace ZallaTo.OfsOutlookAddin.Infrastructure.Repositories
 
         public UserConfiguration Get()
         {
-            var uc = new UserConfiguration
+            return new UserConfiguration
             {
                 IsUpgraded = (bool)_settingsBase["IsUpgraded"],
                 TermsChecked = (bool)_settingsBase["TermsChecked"],
@@ -39,7 +39,6 @@ namespace ZallaTo.OfsOutlookAddin.Infrastructure.Repositories
                 DebugAPIDomain = (string)_settingsBase["DebugAPIDomain"],
                 DebugMaxChunkSizeBytes = (long)_settingsBase["DebugMaxChunkSizeBytes"],
             };
-            return uc;
         }
 
         public Task<UserConfiguration> GetAsync()

@@ -55,7 +55,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.Services.OutlookItems
                            " (" +
                            m.EMailAddress +
                            ")"
-                       )) + "";
+                       ));
         }
     }
 }

@@ -272,8 +272,7 @@ namespace ZallaTo.OfsOutlookAddin.Application.WPF.ViewModels
             }
 
             eventArgs.Cancel();
-            var spinnerView = new SpinnerView();
-            eventArgs.Session.UpdateContent(spinnerView);
+            eventArgs.Session.UpdateContent(new SpinnerView());
 
             var applicationConfiguration = _applicationConfigurationRepository.Get();
             var userConfiguration = _userConfigurationRepository.Get();

@@ -97,7 +97,6 @@ internal class SendConfirmViewModel : ViewModelBase
                                                                  return address && file && dest;
                                                              }
                                                          })
-                                  .Select(x => x)
                                   .ToReactiveCommand()
                                   .WithSubscribe(() => sendAction?.Invoke());
 
